@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AddItem : MonoBehaviour
+{
+    public Monetisation.Item[] items;
+    public int amount;
+
+    public GameObject prefab;
+
+    /// <summary>
+    /// Adds the amount of every listed item, then saves once at the end.
+    /// </summary>
+    public void Add()
+    {
+        foreach(var i in items)
+            Monetisation.Inventory.Instance.TryAddItems(i, amount);
+        Monetisation.Inventory.Instance.SaveToJSON();
+    }
+
+    /// <summary>
+    /// Spawns the prefab under the popup content anchor, then shows the popup.
+    /// </summary>
+    public void ClearSave()
+    {
+        GameObject go = Instantiate(prefab, Popup.contentAnchor);
+        Popup.Show("YES", true, true);
+    }
+}

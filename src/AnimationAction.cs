@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum AnimationAction
+{
+    ATTACK,
+    DAMAGE,
+    DIE,
+    WALK,
+	IDLE
+}

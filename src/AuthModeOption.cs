@@ -1,0 +1,9 @@
+/// <summary>
+/// Photon connection authentication modes.
+/// </summary>
+public enum AuthModeOption
+{
+	Auth,
+	AuthOnce,
+	AuthOnceWss
+}

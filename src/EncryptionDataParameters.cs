@@ -1,0 +1,9 @@
+/// <summary>
+/// Byte keys used in the encryption data parameters.
+/// </summary>
+public static class EncryptionDataParameters
+    {
+        public const byte Mode = 0;
+        public const byte Secret1 = 1;
+        public const byte Secret2 = 2;
+    }

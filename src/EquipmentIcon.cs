@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EquipmentIcon : MonoBehaviour
+{
+    public GameObject lockIcon;
+    public Button button;
+}
