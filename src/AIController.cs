@@ -47,9 +47,7 @@ public class AIController : MonoBehaviour
     {
         for (int i = 0; i < GameManager.instance.balancing.playerStats.handSize; i++)
         {
-            // Random.Range with ints excludes the upper bound, so deck.Count - 1 never picks the
-            // last deck entry; with one card left it still returns index 0.
-            var ability = deck[Random.Range(0, deck.Count - 1)];
+            var ability = deck[Random.Range(0, deck.Count)];
 
             deck.Remove(ability);
             hand.Add(ability);
@@ -69,7 +67,7 @@ public class AIController : MonoBehaviour
 
         if(chosenAbility == null)
         {
-            chosenAbility = hand[Random.Range(0, hand.Count - 1)];
+            chosenAbility = hand[Random.Range(0, hand.Count)];
         }
 
         if(!myPlayer.CanTriggerAbility(chosenAbility))
@@ -89,16 +87,15 @@ public class AIController : MonoBehaviour
         myPlayer.TriggerAbility(chosenAbility);
         hand.Remove(chosenAbility);
 
-        var newAbility = deck[Random.Range(0, deck.Count - 1)];
+        var newAbility = deck[Random.Range(0, deck.Count)];
         // The played card goes back into the deck after newAbility is drawn, so it cannot be drawn
         // straight back this turn.
         deck.Add(chosenAbility);
         deck.Remove(newAbility);
         hand.Add(newAbility);
 
-        // Picks the next card immediately; the int Random.Range upper bound is exclusive, so the
-        // last hand slot is never chosen.
-        chosenAbility = hand[Random.Range(0, hand.Count - 1)];
+        // Picks the next card immediately.
+        chosenAbility = hand[Random.Range(0, hand.Count)];
     }
 
     private static readonly string[] names = new string[] {

@@ -1,4 +1,4 @@
-using Combat;
+using static Combat;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "AbilityEffect/Attacking")]

@@ -77,7 +77,7 @@ public class GameManager : MonoBehaviour
             }
 
             Item chest = AllItems.Instance.items.FirstOrDefault(x => x.name == "basicchest");
-            Inventory.Instance.SetItemLimit(chest, 4);
+            newInventory.SetItemLimit(chest, 4);
             
             Inventory.SetNewInstance(newInventory);
         }

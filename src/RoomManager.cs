@@ -30,9 +30,8 @@ public class RoomManager : MonoBehaviour
 
             for(int i = 0; i < roomLayouts.Length; i++)
             {
-                // The int overload of Random.Range excludes the maximum, so maxEnemies itself is
-                // never rolled.
-                int encounterSize = UnityEngine.Random.Range(roomLayouts[i].minEnemies, roomLayouts[i].maxEnemies);
+                // The int overload of Random.Range excludes the maximum, hence the +1.
+                int encounterSize = UnityEngine.Random.Range(roomLayouts[i].minEnemies, roomLayouts[i].maxEnemies + 1);
 
                 // Both sides get the same size and role per room so the race is even; enemy
                 // positions are still picked separately.

@@ -173,8 +173,7 @@ public class SessionManager : MonoBehaviour
                 player.SetupPlayer(Random.Range(0, 2) == 0 ? EquipmentManager.Gender.MALE : EquipmentManager.Gender.FEMALE, GenerateRandomEquipment());
 			}
 
-            // Both trackers receive theirTracker as the last argument.
-            theirTracker.Setup(player, 0, bossZ, theirTracker);
+            theirTracker.Setup(player, 0, bossZ, myTracker);
 		}
 	}
 
@@ -184,9 +183,7 @@ public class SessionManager : MonoBehaviour
 
         foreach (EquipmentSlot slot in System.Enum.GetValues(typeof(EquipmentSlot)))
         {
-            // Random.Range with ints excludes the upper bound, so the last icon index is never
-            // picked. For example, 5 icons give an index of 0 to 3.
-            appearance.Add(slot, Random.Range(0, EquipmentManager.instance.GetIcons(slot).Length - 1));
+            appearance.Add(slot, Random.Range(0, EquipmentManager.instance.GetIcons(slot).Length));
         }
 
         return appearance;
