@@ -20,6 +20,7 @@ public static class Host
     public static void Start(string dataPath)
     {
         Engine.Reset();
+        PhotonServer.Reset();
         floatingSince.Clear();
         heard.Clear();
         if (!string.IsNullOrEmpty(dataPath))

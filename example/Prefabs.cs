@@ -235,7 +235,7 @@ public static class Prefabs
         {
             Set(pane, "levelProgress", Bar("Cards", go.transform));
             Set(pane, "levelProgressLabel", Label("CardsCount", go.transform));
-            pane.upgradeButton = Btn("Upgrade", go.transform, "UPGRADE");
+            pane.upgradeButton = Btn("Upgrade", go.transform, "UPGRADE", null, false);
             pane.upgradeCostLabel = Label("UpgradeCost", pane.upgradeButton.transform);
         }
         if (withSet)

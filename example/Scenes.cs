@@ -126,7 +126,7 @@ public static class Scenes
 
         var debug = Obj("AddItem").AddComponent<AddItem>();
         debug.items = new[] { gold, Load<Item>("items/card_fireball"), Load<Item>("items/card_heal") };
-        debug.amount = 10;
+        debug.amount = 100;
         debug.prefab = Prefabs.DeleteConfirm;
         Btn("DebugGrant", debug.transform, "+ITEMS", debug.Add);
         Btn("DeleteData", debug.transform, "DELETE DATA", debug.ClearSave);
@@ -184,6 +184,7 @@ public static class Scenes
         chests.chestButtons = Enumerable.Range(1, 4).Select(i => ChestSlot(i, page, overlay, gold)).ToArray();
 
         var opening = Obj("ChestOpening", page, false).AddComponent<ChestOpening>();
+        chests.chestOpening = opening;
         opening.animator = opening.gameObject.AddComponent<Animator>();
         opening.abilityPanes = Enumerable.Range(1, 4).Select(i => Prefabs.Pane("ChestCard", opening.transform, false, false)).ToArray();
         opening.abilityNotification = opening.abilityPanes.Select(x => Label("Notification", x.transform)).ToArray();

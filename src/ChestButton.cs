@@ -40,6 +40,9 @@ public class ChestButton : MonoBehaviour {
     this.chest = chest;
     this.chestOpening = chestOpening;
     chestImage.color = Color.white;
+    foreach (var gameObject1 in buyObjects) {
+      gameObject1.SetActive(false);
+    }
     if (chest == null) {
       ShowNoChest();
       return;
@@ -64,10 +67,6 @@ public class ChestButton : MonoBehaviour {
       }
 
       ShowLocked();
-    }
-
-    foreach (var gameObject1 in buyObjects) {
-      gameObject1.SetActive(false);
     }
   }
 

@@ -45,11 +45,6 @@ namespace Monetisation
 
         public static void SetNewInstance(Inventory inventory)
         {
-            // Listeners of the inventory being replaced (even a destroyed one) carry over.
-            if (!ReferenceEquals(Instance, null) && !ReferenceEquals(Instance, inventory))
-            {
-                inventory.OnSave += Instance.OnSave;
-            }
             Instance = inventory;
         }
 

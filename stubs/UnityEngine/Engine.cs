@@ -213,7 +213,7 @@ namespace UnityEngine
                 any = false;
                 foreach (var c in components.ToArray())
                 {
-                    if (c is MonoBehaviour && !c.started && c.onEnabled && !c.destroyed)
+                    if (c is MonoBehaviour && !c.started && c.onEnabled && !c.destroyed && !DestroyPending(c))
                     {
                         c.started = true;
                         any = true;
@@ -221,6 +221,19 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        // An object marked for destruction gets no Start, as in Unity.
+        static bool DestroyPending(Component c)
+        {
+            for (var t = c.transform; t != null; t = t.parentT)
+            {
+                if (toDestroy.Any(o => ReferenceEquals(o, t.gameObject)))
+                {
+                    return true;
+                }
+            }
+            return toDestroy.Any(o => ReferenceEquals(o, c));
         }
 
         static void Broadcast(string message)
