@@ -12,8 +12,8 @@ public static class Prefabs
 
     public static void Register()
     {
-        var male = Character("MaleCharacter");
-        var female = Character("FemaleCharacter");
+        var male = Engine.Asset(() => Model("MaleCharacter"));
+        var female = Engine.Asset(() => Model("FemaleCharacter"));
         var player = Engine.Asset(() => Player(male, female));
         var enemy = Engine.Asset(() => Enemy("Enemy", "balancing/EnemyStats", false));
         var boss = Engine.Asset(() => Enemy("Boss", "balancing/BossStats", true));
@@ -95,11 +95,6 @@ public static class Prefabs
     }
 
     /// <summary>A character model: an Animator and, per slot, one child object for each look.</summary>
-    static GameObject Character(string name)
-    {
-        return Engine.Asset(() => Model(name));
-    }
-
     public static GameObject Model(string name)
     {
         var go = Obj(name);
