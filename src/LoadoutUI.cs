@@ -189,8 +189,6 @@ public class LoadoutUI : MonoBehaviour
         SaveData.Instance.currentLoadout[index] = chosenAbility.internalname;
         SaveData.Instance.SaveToJSON();
 
-        mainLoadout[index].Setup(chosenAbility);
-
         condensedLoadout[index].icon.sprite = chosenAbility.icon;
         condensedLoadout[index].manaCost.text = chosenAbility.cost.ToString();
         condensedLoadout[index].ability = chosenAbility;

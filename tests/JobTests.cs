@@ -192,7 +192,8 @@ public class JobTests
     public void LoadoutSwapPutsAnOwnedAbilityInTheChosenSlotAndSavesIt()
     {
         using var play = new Play().Named();
-        play.Do("tap AbilitiesTab", "tap TutorialOverlay");
+        Inventory.Instance.TryAddItems(Play.Item("card_mend"), 100);
+        play.Do("tap DebugGrant", "tap AbilitiesTab", "tap TutorialOverlay");
         Assert.Equal("6/8 ABILITIES COLLECTED", play.Text("LibraryStats"));
         var library = play.Find("Library").transform;
         var order = Enumerable.Range(0, library.childCount).Select(i => library.GetChild(i).GetComponent<AbilityPane>()).Where(x => x).Select(x => x.state).ToList();
@@ -206,6 +207,9 @@ public class JobTests
         Assert.Contains("\"currentLoadout\":[\"fireball\",\"mend\",\"drain\",\"frenzy\"]", File.ReadAllText(Path.Combine(play.Data, "savedata.json")));
         Assert.Equal("Mend Foes", play.Text("SwapName", 2));
         Assert.Equal("EQUIPPED", play.Text("EquipLabel"));
+
+        play.Do("tap Upgrade 2");
+        Assert.Equal("Mend Foes", play.Text("UpgradeTitle"));
     }
 
     [Fact]
