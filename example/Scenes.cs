@@ -23,7 +23,7 @@ public static class Scenes
     {
         var splash = Obj("SplashUI").AddComponent<SplashUI>();
         splash.sceneToLoad = "Title";
-        Label("SplashTitle", splash.transform, "DUNGEON RACE");
+        Label("SplashTitle", splash.transform, "TWO-PLAYER RACING GAME");
     }
 
     public static void Title()
@@ -47,11 +47,7 @@ public static class Scenes
         sfx.AddComponent<AudioManager>().clips = Sounds
             .Concat(Resources.LoadAll<Ability>("abilities").Select(x => x.soundName))
             .Select(x => Resources.Load<AudioClip>("sounds/" + x)).ToArray();
-        var music = Obj("Music", managers.transform);
-        var musicSource = music.AddComponent<AudioSource>();
-        musicSource.clip = Resources.Load<AudioClip>("music/" + Music[0]);
-        musicSource.loop = true;
-        music.AddComponent<MusicMaker>().musicClips = Music.Select(x => Resources.Load<AudioClip>("music/" + x)).ToArray();
+        MusicPlayer(Music[0], Music[0]);
         var equipment = managers.AddComponent<EquipmentManager>();
         equipment.hairIconsMale = Sprites("hair_male", 3);
         equipment.hairIconsFemale = Sprites("hair_female", 3);
@@ -283,6 +279,7 @@ public static class Scenes
         var rewards = Obj("RewardManager").AddComponent<RewardManager>();
         rewards.gold = Load<Item>("items/upgradecurrency");
         rewards.victoryChest = Load<Item>("items/basicchest");
+        MusicPlayer(null, Music[1], Music[2]);
         var events = Obj("EventManager").AddComponent<EventManager>();
         events.myMessage = Label("MyMessage", Obj("MyMessagePanel", ui.transform, false).transform);
         events.theirMessage = Label("TheirMessage", Obj("TheirMessagePanel", ui.transform, false).transform);
@@ -330,6 +327,16 @@ public static class Scenes
         Btn("Leave", gameOver.transform, "LEAVE", session.LeaveGame);
 
         session.tutorialOverlayUi = TutorialOverlay();
+    }
+
+    /// <summary>The scene's own music: a MusicMaker with these clips, its looping source playing the given clip, if any.</summary>
+    static void MusicPlayer(string sourceClip, params string[] clips)
+    {
+        var music = Obj("Music");
+        var source = music.AddComponent<AudioSource>();
+        source.clip = sourceClip == null ? null : Resources.Load<AudioClip>("music/" + sourceClip);
+        source.loop = true;
+        music.AddComponent<MusicMaker>().musicClips = clips.Select(x => Resources.Load<AudioClip>("music/" + x)).ToArray();
     }
 
     /// <summary>Four encounter points down one lane, the last for the boss, three enemy spots each.</summary>

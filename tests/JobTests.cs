@@ -99,6 +99,7 @@ public class JobTests
         Assert.Equal("150", play.Text("GoldReward"));
         play.Do("tap Leave", "wait 1");
         Assert.True(play.Button("Play").interactable);
+        Assert.Contains("audio Music: playing WS_MenuMusic_01;", play.Do("screen"));
         Assert.Equal(Play.Count("upgradecurrency").ToString(), play.Text("Gold"));
         Assert.Equal(Play.Count("basicchest"), Object.FindObjectsOfType<ChestButton>().Count(x => x.label.text == "UNLOCK"));
 

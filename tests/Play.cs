@@ -18,7 +18,7 @@ public sealed class Play : IDisposable
 
     public Play(int seed = 7, string data = null)
     {
-        Data = data ?? Path.Combine(Path.GetTempPath(), "dungeon-race-test-" + Guid.NewGuid().ToString("N"));
+        Data = data ?? Path.Combine(Path.GetTempPath(), "racing-game-test-" + Guid.NewGuid().ToString("N"));
         UnityEngine.Random.InitState(seed);
         Host.Start(Data);
     }
