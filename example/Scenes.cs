@@ -226,6 +226,8 @@ public static class Scenes
         var content = Rect(Obj("LoadoutContent", scroll.transform));
         var main = Rect(Obj("MainLoadout", content.transform), 800);
         var slots = Enumerable.Range(1, 4).Select(i => Prefabs.Pane("LoadoutSlot", main.transform, false, true)).ToArray();
+        // Start shows the slots that the saved loadout fills.
+        System.Array.ForEach(slots, x => x.gameObject.SetActive(false));
         var swapBar = Obj("CondensedBar", page, false);
         swapBar.AddComponent<Image>();
         var swaps = Obj("CondensedLoadout", page);

@@ -98,8 +98,8 @@ public class Ability : ScriptableObject
             Inventory.Instance.RemoveItems(chestItem, LevelBracket);
             Inventory.Instance.RemoveItems(goldItem, UpgradeCost);
 
-            // Indexer += throws KeyNotFoundException if internalname has no saved entry yet.
-            SaveData.Instance.abilityLevels[internalname] += 1;
+            // Level counts a missing entry as 0, so the first upgrade saves level 1.
+            SaveData.Instance.abilityLevels[internalname] = Level + 1;
             SaveData.Instance.SaveToJSON();
             Inventory.Instance.SaveToJSON();
         }

@@ -25,6 +25,8 @@ public class AbilityTrigger : MonoBehaviour
 
         // "show" must match the Animator's bool parameter name.
         anim.SetBool("show", show);
+        // A hide still pending from an earlier temporary tooltip would close this one.
+        CancelInvoke("HideAbility");
 
         if(!permanent && show)
         {

@@ -17,8 +17,10 @@ public class CharacterVisuals : MonoBehaviour {
 
     private void Awake()
     {
-        currentAppearance = new Dictionary<EquipmentSlot, int>();
-        // Init may already have run through RefreshAppearance before Awake.
+        // SetCurrentAppearance and Init may already have run through RefreshAppearance before
+        // Awake.
+        if (currentAppearance == null)
+            currentAppearance = new Dictionary<EquipmentSlot, int>();
         if (appearanceObjects == null)
             Init();
     }

@@ -34,9 +34,9 @@ public class DamageAbility : AbilityEffect
 
         if (scaleInverseToPlayerHealth)
         {
-            // Scales by the local player's missing health, not the triggering player's: at 25 of
-            // 100 health, 40 becomes 30. Integer health values would make the division truncate.
-            amount = (int)(amount * (1f - SessionManager.instance.myPlayer.GetHealth().currentHealth / SessionManager.instance.myPlayer.GetHealth().maxHealth));
+            // Scales by the casting player's missing health: at 25 of 100 health, 40 becomes 30.
+            // Integer health values would make the division truncate.
+            amount = (int)(amount * (1f - player.GetHealth().currentHealth / player.GetHealth().maxHealth));
         }
 
         if (splitBetweenTargets)

@@ -60,9 +60,9 @@ public class HealthUI : MonoBehaviour
                     Vector3 isBehind = cam.WorldToViewportPoint(anchor.transform.position);
                     Vector3 position = cam.WorldToScreenPoint(anchor.transform.position);
 
-                    // The first camera whose viewport holds the anchor positions the bar; points
-                    // behind a camera are rejected by this range test.
-                    if (isBehind.x > 0 && isBehind.x < 1 && isBehind.y > 0 && isBehind.y < 1)
+                    // The first camera whose viewport holds the anchor in front of it positions the
+                    // bar; a point behind a camera has a negative depth.
+                    if (isBehind.z > 0 && isBehind.x > 0 && isBehind.x < 1 && isBehind.y > 0 && isBehind.y < 1)
                     {
                         visible = true;
                         // Local position is centred on the screen, so half the size is subtracted.

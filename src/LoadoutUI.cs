@@ -289,7 +289,8 @@ public class LoadoutUI : MonoBehaviour
         {
             pane.UpdateAbility();
         }
-        for (int i = 0; i < mainLoadout.Length; i++)
+        // Slots past the saved loadout stay unset, as in Start.
+        for (int i = 0; i < mainLoadout.Length && i < SaveData.Instance.currentLoadout.Length; i++)
         {
             Ability currAbility = abilities.FirstOrDefault(x => x.internalname == SaveData.Instance.currentLoadout[i]);
             if (currAbility == null)
@@ -320,7 +321,7 @@ public class LoadoutUI : MonoBehaviour
             }
         }
 
-        foreach (AbilityPane ability in mainLoadout)
+        foreach (AbilityPane ability in mainLoadout.Where(x => x.ability != null))
         {
             ability.UpdateAbility();
         }

@@ -194,8 +194,11 @@ public class JobTests
     {
         using var play = new Play().Named();
         Inventory.Instance.TryAddItems(Play.Item("card_mend"), 100);
+        // A saved loadout shorter than the slots leaves the last slot out.
+        SaveData.Instance.currentLoadout = new[] { "fireball", "heal", "drain" };
         play.Do("tap DebugGrant", "tap AbilitiesTab", "tap TutorialOverlay");
         Assert.Equal("6/8 ABILITIES COLLECTED", play.Text("LibraryStats"));
+        Assert.True(play.Shown("LoadoutSlot") && play.Find("LoadoutSlot", 4) == null);
         var library = play.Find("Library").transform;
         var order = Enumerable.Range(0, library.childCount).Select(i => library.GetChild(i).GetComponent<AbilityPane>()).Where(x => x).Select(x => x.state).ToList();
         Assert.Equal(order.OrderBy(x => x == AbilityPane.PaneState.DISABLED).ToList(), order);
@@ -204,8 +207,8 @@ public class JobTests
         Assert.Equal("mend", equip.transform.parent.GetComponent<AbilityPane>().ability.internalname);
         play.Do("tap Equip", "tap Swap 2");
 
-        Assert.Equal(new[] { "fireball", "mend", "drain", "frenzy" }, SaveData.Instance.currentLoadout);
-        Assert.Contains("\"currentLoadout\":[\"fireball\",\"mend\",\"drain\",\"frenzy\"]", File.ReadAllText(Path.Combine(play.Data, "savedata.json")));
+        Assert.Equal(new[] { "fireball", "mend", "drain" }, SaveData.Instance.currentLoadout);
+        Assert.Contains("\"currentLoadout\":[\"fireball\",\"mend\",\"drain\"]", File.ReadAllText(Path.Combine(play.Data, "savedata.json")));
         Assert.Equal("Mend Foes", play.Text("SwapName", 2));
         Assert.Equal("EQUIPPED", play.Text("EquipLabel"));
 
@@ -229,6 +232,12 @@ public class JobTests
         Assert.Equal(98, Play.Count("card_fireball"));
         Assert.Contains("\"fireball\":2", File.ReadAllText(Path.Combine(play.Data, "savedata.json")));
         Assert.False(play.Shown("PopupPanel"));
+
+        // An ability with no saved level yet goes to level 1.
+        var desperation = Play.Ability("desperation");
+        Inventory.Instance.TryAddItem(desperation.chestItem);
+        desperation.Upgrade();
+        Assert.Equal((1, 0), (SaveData.Instance.abilityLevels["desperation"], Play.Count("card_desperation")));
     }
 
     [Fact]
@@ -251,6 +260,8 @@ public class JobTests
 
         Assert.True(play.Shown("ChestOpening"));
         Assert.Equal(1, Play.Count("basicchest"));
+        // The buy slot moved back to slot 2: slot 3 is empty again, with no buy labels.
+        Assert.Null(play.Find("BuyLabel", 2));
         Assert.Empty(Inventory.Instance.GetUnlockingChests());
         Assert.Contains(AllItems.Instance.items, x => Inventory.Instance.GetItemCount(x) > before[x]);
         var opening = Object.FindObjectOfType<ChestOpening>();

@@ -70,6 +70,23 @@ public class RuleTests
         Assert.Null(chest.Open());
         Assert.Equal((1, 1), (inventory.GetUnlockingChests().Count, inventory.GetItemCount(data.chestItem)));
 
+        // Every weight wins its share, a last entry of weight 1 too, and a rolled cosmetic's weight
+        // leaves the roll, so every slot still fills.
+        var gold = Play.Item("upgradecurrency");
+        var heal = Play.Item("card_heal");
+        var rare = Chance(heal, 1, 99, 999);
+        rare.weighting = 1;
+        var weighted = new Chest(new[] { Chance(Play.Item("cosmetic"), 1, 9, 99), Chance(gold, 1, 99, 999), rare }, new RangedInt { min = 4, max = 4 });
+        int rareRolled = 0;
+        for (int i = 0; i < 50; i++)
+        {
+            inventory.AddChestUnlock(weighted.data, DateTime.Now.AddSeconds(-1));
+            var slots = weighted.Open();
+            Assert.Equal(4, slots.Count);
+            rareRolled += slots.Count(x => x.item == heal);
+        }
+        Assert.True(rareRolled > 0);
+
         UnityEngine.Random.InitState(11);
         Inventory.InitializeFromDefault(GameManager.instance.startingInventory);
         inventory = Inventory.Instance;
@@ -103,13 +120,12 @@ public class RuleTests
         Assert.Equal(AllItems.Instance.items.Count(x => CosmeticSlots.Any(x.name.StartsWith)), cosmeticsRolled);
         Assert.Null(EquipmentManager.instance.GetRandomLockedCosmetic());
 
-        // A chest whose entries bind: gold by its total, fireball cards by the inventory cap (10).
-        var gold = Play.Item("upgradecurrency");
+        // A chest whose entries bind: gold by its total, fireball cards by the inventory cap (10)
+        // with what earlier slots gave counted.
         var fireball = Play.Item("card_fireball");
-        var heal = Play.Item("card_heal");
         var custom = new Chest(new[] { Chance(gold, 5, 9, 5), Chance(fireball, 5, 9, 99, 10), Chance(heal, 1, 9, 99) }, new RangedInt { min = 4, max = 4 });
         inventory.RemoveItems(fireball, 1000);
-        inventory.TryAddItems(fireball, 7);
+        inventory.TryAddItems(fireball, 2);
         int capped = 0;
         for (int i = 0; i < 100; i++)
         {
@@ -117,12 +133,16 @@ public class RuleTests
             var slots = custom.Open();
             var cards = slots.Where(x => x.item == fireball).ToList();
             Assert.Equal(4, slots.Count);
-            Assert.True(slots.Count(x => x.item == gold) <= 1 && cards.Count <= 1);
-            Assert.All(cards, x => Assert.Equal(3, x.amount));
-            capped += cards.Count;
+            Assert.True(slots.Count(x => x.item == gold) <= 1);
+            Assert.Equal(new[] { 5, 3 }.Take(cards.Count), cards.Select(x => x.amount));
+            capped += cards.Count / 2;
         }
         Assert.True(capped > 0);
         Assert.Null(custom.Open());
+        // At its cap an entry gives nothing.
+        inventory.TryAddItems(fireball, 8);
+        inventory.AddChestUnlock(custom.data, DateTime.Now.AddSeconds(-1));
+        Assert.DoesNotContain(custom.Open(), x => x.item == fireball);
     }
 
     [Fact]
@@ -281,7 +301,7 @@ public class RuleTests
         Play.Ability("mend").Trigger(them);
         Assert.Equal(new[] { 0f, before[1] + 40 / 3, before[2] + 40 / 3 }, room.Select(Health));
 
-        // Desperation scales with the local player's missing health, whoever casts it.
+        // Desperation scales with its caster's missing health.
         var desperation = Play.Ability("desperation");
         play.Until(() => me.GetCombatModule().GetCurrentTarget() != null, 10);
         var target = me.GetCombatModule().GetCurrentTarget();
@@ -294,8 +314,8 @@ public class RuleTests
         Assert.Equal(health - 12, Health(target));
         play.Until(() => !them.IsDead() && them.GetCombatModule().GetCurrentTarget() != null, 30);
         var theirTarget = them.GetCombatModule().GetCurrentTarget();
-        SetHealth(me, 75);
-        SetHealth(them, 100);
+        SetHealth(me, 100);
+        SetHealth(them, 75);
         health = Health(theirTarget);
         desperation.Trigger(them);
         Assert.Equal(health - 12, Health(theirTarget));

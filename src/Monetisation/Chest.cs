@@ -68,6 +68,8 @@ namespace Monetisation
             {
                 potentialItems.Remove(potentialItems.Find(x => x.item.name == "cosmetic"));
             }
+            // An item already at its inventory cap has no room left to roll.
+            potentialItems.RemoveAll(x => x.maxAllowedInInventory != 0 && Inventory.Instance.GetItemCount(x.item) >= x.maxAllowedInInventory);
             filledSlots = new List<SlotInfo>();
             totalWeight = potentialItems.Sum(x => x.weighting);
 
@@ -87,7 +89,7 @@ namespace Monetisation
             foreach (ItemChanceData itemChance in potentialItems)
             {
                 currentTotalWeight += itemChance.weighting;
-                if (randomChoice > currentTotalWeight)
+                if (randomChoice >= currentTotalWeight)
                     continue;
 
                 AddItemToSlot(itemChance);
@@ -109,11 +111,12 @@ namespace Monetisation
                 cosmetic = EquipmentManager.instance.GetRandomLockedCosmetic();
                 // Removed after one pick so an opening holds at most one cosmetic slot.
                 potentialItems.Remove(itemChance);
+                totalWeight -= itemChance.weighting;
             }
 
-            // A cap of zero means uncapped; otherwise the amount is cut to the room left, e.g. cap
-            // 10, 7 held, roll 5 gives 3.
-            filledSlots.Add(new SlotInfo() { amount = capped ? Math.Min(amount, capLess - Inventory.Instance.GetItemCount(itemChance.item)) : amount, item = cosmetic == null ? itemChance.item : cosmetic });
+            // A cap of zero means uncapped; otherwise the amount is cut to the room left after what
+            // is held and what earlier slots give, e.g. cap 10, 7 held, roll 5 gives 3.
+            filledSlots.Add(new SlotInfo() { amount = capped ? Math.Min(amount, capLess - Inventory.Instance.GetItemCount(itemChance.item) - filledSlots.Where(x => x.item == itemChance.item).Sum(x => x.amount)) : amount, item = cosmetic == null ? itemChance.item : cosmetic });
 
             List<SlotInfo> sameItemSlots = filledSlots.FindAll(x => x.item == itemChance.item);
             // An entry drops out once it reaches its slot limit, its total amount or the inventory
@@ -121,10 +124,10 @@ namespace Monetisation
             // entries.
             if (sameItemSlots.Count >= itemChance.maxNumberOfSlots
                 || sameItemSlots.Sum(x => x.amount) >= itemChance.maxAmountOfItems
-                || capped && Inventory.Instance.GetItemCount(itemChance.item) + amount >= capLess)
+                || capped && Inventory.Instance.GetItemCount(itemChance.item) + sameItemSlots.Sum(x => x.amount) >= capLess)
             {
-                potentialItems.Remove(itemChance);
-                totalWeight -= itemChance.weighting;
+                if (potentialItems.Remove(itemChance))
+                    totalWeight -= itemChance.weighting;
             }
         }
     }
