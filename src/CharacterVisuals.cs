@@ -17,7 +17,7 @@ public class CharacterVisuals : MonoBehaviour {
 
     private void Awake()
     {
-        // SetCurrentAppearance and Init may already have run through RefreshAppearance before
+        // SetCurrentAppearance, and Init through RefreshAppearance, may already have run before
         // Awake.
         if (currentAppearance == null)
             currentAppearance = new Dictionary<EquipmentSlot, int>();
