@@ -98,8 +98,8 @@ public class AbilityPane : MonoBehaviour
             // Visibility depends only on reaching the bracket. Whether the button can be clicked
             // depends on CanUpgrade.
             upgradeButton.gameObject.SetActive(doNotShowProgress);
-            bool caanUpg = ability.CanUpgrade();
-            upgradeButton.interactable = caanUpg;
+            bool canUpgrade = ability.CanUpgrade();
+            upgradeButton.interactable = canUpgrade;
             upgradeCostLabel.text = ability.UpgradeCost.ToString();
         }
     }

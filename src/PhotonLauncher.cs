@@ -25,7 +25,7 @@ public class PhotonLauncher : PunBehaviour {
 	/// Static so a launcher created on reloading the title scene finds the first one and destroys
 	/// itself.
 	/// </summary>
-	public static GameObject persistantInstance;
+	public static GameObject persistentInstance;
 
 	/// <summary>
 	/// Scene manager of the game
@@ -83,9 +83,9 @@ public class PhotonLauncher : PunBehaviour {
 
 		// The network settings above are applied even by a duplicate that is about to be
 		// destroyed.
-		if (persistantInstance == null) {
+		if (persistentInstance == null) {
 			DontDestroyOnLoad (this);
-			persistantInstance = this.gameObject;
+			persistentInstance = this.gameObject;
 		} else {
 			Destroy (this.gameObject);
 			return;

@@ -59,7 +59,7 @@ public class SessionManager : MonoBehaviour
 	/// </summary>
 	private float timer = 7f;
 	private int lastTime = 5;
-	private bool isCountingdown = false;
+	private bool isCountingDown = false;
 
 	private bool isPlaying = false;
 
@@ -129,12 +129,12 @@ public class SessionManager : MonoBehaviour
 
 			tutorialOverlayUi.Display(TutorialOverlayUI.GameArea.IN_MATCH, () =>
 			{
-				isCountingdown = true;
+				isCountingDown = true;
 			});
 		}
 		else
 		{
-			isCountingdown = true;
+			isCountingDown = true;
 		}
 	}
 
@@ -201,7 +201,7 @@ public class SessionManager : MonoBehaviour
 
 		sessionMessenger.SendAppearanceData(EquipmentManager.instance.GetGender(), EquipmentManager.instance.GetCurrentAppearance());
 
-		sessionMessenger.SendStartCoundown();
+		sessionMessenger.SendStartCountdown();
 
 		instance.names.SetupNames(PhotonNetwork.player.NickName, PhotonNetwork.otherPlayers[0].NickName);
 	}
@@ -241,7 +241,7 @@ public class SessionManager : MonoBehaviour
 	public void StartCountdown()
 	{
 		sessionMessenger.SendCountdown(lastTime);
-		isCountingdown = true;
+		isCountingDown = true;
 	}
 
 	public void Countdown(int count)
@@ -267,7 +267,7 @@ public class SessionManager : MonoBehaviour
 	{
 		if (GameSceneManager.instance.isAIGame || PhotonNetwork.isMasterClient)
 		{
-			if (isCountingdown)
+			if (isCountingDown)
 			{
 				timer -= Time.fixedDeltaTime;
 				// Truncation means a message goes out once per whole second, not on every fixed
@@ -288,7 +288,7 @@ public class SessionManager : MonoBehaviour
 
 				if (timer <= 0)
 				{
-					isCountingdown = false;
+					isCountingDown = false;
 					Debug.Log("DEBUG - send start game");
 					if (GameSceneManager.instance.isAIGame)
 					{

@@ -64,7 +64,7 @@ public class SessionMessenger : Photon.MonoBehaviour
 		sessionManager.StartGame();
 	}
 
-	public void SendStartCoundown()
+	public void SendStartCountdown()
 	{
 		// Sent only to Others, so the master runs the countdown while the other client only
 		// requested it.
