@@ -87,17 +87,17 @@ public class AbilityPane : MonoBehaviour
             // which also avoids dividing by zero. Example: progress 3 of 5 gives 0.6 and "3/5". At
             // 5 of 5 the upgrade button appears, and the bar is hidden if
             // hideProgressBarWhenUpgraded is set.
-            bool doNotShowProgress = levelProgr >= levelBracket && levelBracket > 0;
+            bool bracketReached = levelProgr >= levelBracket && levelBracket > 0;
             float val = levelBracket == 0 ? 1 : levelProgr / (float)levelBracket;
             levelProgress.value = val;
             levelProgressLabel.text = levelBracket == 0 ? "MAX" : string.Format("{0}/{1}", levelProgr, levelBracket);
-            bool setActive = hideProgressBarWhenUpgraded && doNotShowProgress;
-            levelProgress.gameObject.SetActive(!setActive);
-            levelProgressLabel.gameObject.SetActive(!setActive);
+            bool hideProgress = hideProgressBarWhenUpgraded && bracketReached;
+            levelProgress.gameObject.SetActive(!hideProgress);
+            levelProgressLabel.gameObject.SetActive(!hideProgress);
 
             // Visibility depends only on reaching the bracket. Whether the button can be clicked
             // depends on CanUpgrade.
-            upgradeButton.gameObject.SetActive(doNotShowProgress);
+            upgradeButton.gameObject.SetActive(bracketReached);
             bool canUpgrade = ability.CanUpgrade();
             upgradeButton.interactable = canUpgrade;
             upgradeCostLabel.text = ability.UpgradeCost.ToString();

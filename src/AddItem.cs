@@ -13,8 +13,8 @@ public class AddItem : MonoBehaviour
     /// </summary>
     public void Add()
     {
-        foreach(var i in items)
-            Monetisation.Inventory.Instance.TryAddItems(i, amount);
+        foreach(var item in items)
+            Monetisation.Inventory.Instance.TryAddItems(item, amount);
         Monetisation.Inventory.Instance.SaveToJSON();
     }
 

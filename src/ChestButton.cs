@@ -40,8 +40,8 @@ public class ChestButton : MonoBehaviour {
     this.chest = chest;
     this.chestOpening = chestOpening;
     chestImage.color = Color.white;
-    foreach (var gameObject1 in buyObjects) {
-      gameObject1.SetActive(false);
+    foreach (var buyObject in buyObjects) {
+      buyObject.SetActive(false);
     }
     if (chest == null) {
       ShowNoChest();
@@ -78,8 +78,8 @@ public class ChestButton : MonoBehaviour {
     this.buyMode = buyMode;
     if (buyMode) {
       showTimer = false;
-      foreach (var gameObject1 in buyObjects) {
-        gameObject1.SetActive(true);
+      foreach (var buyObject in buyObjects) {
+        buyObject.SetActive(true);
       }
 
       chestImage.enabled = true;

@@ -57,8 +57,8 @@ public class ChestOpening : MonoBehaviour {
       } else {
         // Upgrade when progress plus gained copies reaches the bracket, e.g. progress 3 plus 2
         // against bracket 5.
-        var levelsAfter = keyValuePair.Key.LevelProgress + keyValuePair.Value;
-        var levelUp = levelsAfter >= keyValuePair.Key.LevelBracket;
+        var progressAfter = keyValuePair.Key.LevelProgress + keyValuePair.Value;
+        var levelUp = progressAfter >= keyValuePair.Key.LevelBracket;
         abilityNotification[i].text = levelUp ? "UPGRADE!" : string.Empty;
       }
 

@@ -84,12 +84,12 @@ public class Combat : MonoBehaviour {
         stream.SendNext(activeMods[i].removeTime);
       }
     } else {
-      var target = (int)stream.ReceiveNext();
+      var targetId = (int)stream.ReceiveNext();
       // A target id of -1 or an unknown view leaves the previous target in place.
-      if (target != -1) {
-        var currentTarget = PhotonView.Find(target);
-        if (currentTarget != null) {
-          this.currentTarget = currentTarget.GetComponent<Character>();
+      if (targetId != -1) {
+        var targetView = PhotonView.Find(targetId);
+        if (targetView != null) {
+          currentTarget = targetView.GetComponent<Character>();
         }
       }
 
@@ -97,9 +97,9 @@ public class Combat : MonoBehaviour {
 
       var numTargets = (int)stream.ReceiveNext();
       for (var i = 0; i < numTargets; i++) {
-        var target1 = PhotonView.Find((int)stream.ReceiveNext());
-        if (target1 != null) {
-          targets.Add(target1.GetComponent<Character>());
+        var targetView = PhotonView.Find((int)stream.ReceiveNext());
+        if (targetView != null) {
+          targets.Add(targetView.GetComponent<Character>());
         }
       }
 

@@ -81,8 +81,8 @@ public class DrainAbility : AbilityEffect
     {
         // Shows the current amount plus the gain over the previous level. lastLevel must be a
         // DrainAbility, or the cast throws.
-        string a = amount + " " + WrapProperty("+" + (amount - ((DrainAbility)lastLevel).amount));
-        string formatted = string.Format(template, a);
+        string arg0 = amount + " " + WrapProperty("+" + (amount - ((DrainAbility)lastLevel).amount));
+        string formatted = string.Format(template, arg0);
         // Turns literal backslash-n sequences in the template into real line breaks.
         return formatted.Replace("\\n", "\n");
     }

@@ -50,13 +50,13 @@ public class LoadoutUI : MonoBehaviour
     public void Start()
     {
         // Loadout slots past the saved length stay inactive.
-        int loadout = SaveData.Instance.currentLoadout.Length;
+        int loadoutLength = SaveData.Instance.currentLoadout.Length;
 
         abilities = Resources.LoadAll<Ability>("abilities");
         //Setup main loadout
         for (int i = 0; i < mainLoadout.Length; i++)
         {
-            if (i < loadout)
+            if (i < loadoutLength)
             {
                 mainLoadout[i].gameObject.SetActive(true);
                 string abilityName = SaveData.Instance.currentLoadout[i];

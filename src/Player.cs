@@ -149,15 +149,15 @@ public class Player : MonoBehaviour, Character
             targetPoint.y = (float)stream.ReceiveNext();
             targetPoint.z = (float)stream.ReceiveNext();
 
-            int playersInRoomCount = (int)stream.ReceiveNext();
+            int targetsInRoomCount = (int)stream.ReceiveNext();
 
             // Targets whose view cannot be found on this client are dropped, so the list may be
             // shorter than the sent count.
             targetsInRoom.Clear();
-            for (int i = 0; i < playersInRoomCount; i++)
+            for (int i = 0; i < targetsInRoomCount; i++)
             {
-                int playerUID = (int)stream.ReceiveNext();
-                PhotonView pv = PhotonView.Find(playerUID);
+                int targetUID = (int)stream.ReceiveNext();
+                PhotonView pv = PhotonView.Find(targetUID);
                 if(pv != null)
                 {
                     targetsInRoom.Add(pv.GetComponent<Character>());

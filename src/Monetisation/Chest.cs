@@ -99,8 +99,8 @@ namespace Monetisation
 
         void AddItemToSlot(ItemChanceData itemChance)
         {
-            int capLess = itemChance.maxAllowedInInventory;
-            bool capped = capLess != 0;
+            int cap = itemChance.maxAllowedInInventory;
+            bool capped = cap != 0;
 
             int amount = UnityEngine.Random.Range(itemChance.numberPerSlot.min, itemChance.numberPerSlot.max + 1);
 
@@ -116,7 +116,7 @@ namespace Monetisation
 
             // A cap of zero means uncapped; otherwise the amount is cut to the room left after what
             // is held and what earlier slots give, e.g. cap 10, 7 held, roll 5 gives 3.
-            filledSlots.Add(new SlotInfo() { amount = capped ? Math.Min(amount, capLess - Inventory.Instance.GetItemCount(itemChance.item) - filledSlots.Where(x => x.item == itemChance.item).Sum(x => x.amount)) : amount, item = cosmetic == null ? itemChance.item : cosmetic });
+            filledSlots.Add(new SlotInfo() { amount = capped ? Math.Min(amount, cap - Inventory.Instance.GetItemCount(itemChance.item) - filledSlots.Where(x => x.item == itemChance.item).Sum(x => x.amount)) : amount, item = cosmetic == null ? itemChance.item : cosmetic });
 
             List<SlotInfo> sameItemSlots = filledSlots.FindAll(x => x.item == itemChance.item);
             // An entry drops out once it reaches its slot limit, its total amount or the inventory
@@ -124,7 +124,7 @@ namespace Monetisation
             // entries.
             if (sameItemSlots.Count >= itemChance.maxNumberOfSlots
                 || sameItemSlots.Sum(x => x.amount) >= itemChance.maxAmountOfItems
-                || capped && Inventory.Instance.GetItemCount(itemChance.item) + sameItemSlots.Sum(x => x.amount) >= capLess)
+                || capped && Inventory.Instance.GetItemCount(itemChance.item) + sameItemSlots.Sum(x => x.amount) >= cap)
             {
                 if (potentialItems.Remove(itemChance))
                     totalWeight -= itemChance.weighting;
