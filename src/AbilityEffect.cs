@@ -11,11 +11,6 @@ public abstract class AbilityEffect : ScriptableObject
     public abstract string FormatDesc(string template);
 
     public abstract string FormatUpgradeDesc(string template, AbilityEffect lastLevel);
-    
-    protected AbilityEffect()
-    {
-
-    }
 
     /// <summary>
     /// Wraps text in a rich text color tag using the balancing color as hex, e.g. (255,128,0) gives

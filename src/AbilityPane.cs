@@ -88,8 +88,7 @@ public class AbilityPane : MonoBehaviour
             // 5 of 5 the upgrade button appears, and the bar is hidden if
             // hideProgressBarWhenUpgraded is set.
             bool bracketReached = levelProgr >= levelBracket && levelBracket > 0;
-            float val = levelBracket == 0 ? 1 : levelProgr / (float)levelBracket;
-            levelProgress.value = val;
+            levelProgress.value = levelBracket == 0 ? 1 : levelProgr / (float)levelBracket;
             levelProgressLabel.text = levelBracket == 0 ? "MAX" : string.Format("{0}/{1}", levelProgr, levelBracket);
             bool hideProgress = hideProgressBarWhenUpgraded && bracketReached;
             levelProgress.gameObject.SetActive(!hideProgress);
@@ -98,8 +97,7 @@ public class AbilityPane : MonoBehaviour
             // Visibility depends only on reaching the bracket. Whether the button can be clicked
             // depends on CanUpgrade.
             upgradeButton.gameObject.SetActive(bracketReached);
-            bool canUpgrade = ability.CanUpgrade();
-            upgradeButton.interactable = canUpgrade;
+            upgradeButton.interactable = ability.CanUpgrade();
             upgradeCostLabel.text = ability.UpgradeCost.ToString();
         }
     }

@@ -23,7 +23,7 @@ public class AddItem : MonoBehaviour
     /// </summary>
     public void ClearSave()
     {
-        GameObject go = Instantiate(prefab, Popup.contentAnchor);
+        Instantiate(prefab, Popup.contentAnchor);
         Popup.Show("YES", true, true);
     }
 }

@@ -106,8 +106,7 @@ public class Combat : MonoBehaviour {
       activeMods.Clear();
       var numMods = (int)stream.ReceiveNext();
       for (var i = 0; i < numMods; i++) {
-        CombatMod combatMod;
-        combatMod = new CombatMod();
+        CombatMod combatMod = new CombatMod();
         combatMod.modType = (CombatModType)(int)stream.ReceiveNext();
         combatMod.modName = (string)stream.ReceiveNext();
         combatMod.delta = (float)stream.ReceiveNext();

@@ -34,8 +34,7 @@ public class Encounter : MonoBehaviour {
 
     var enemy = PhotonNetwork.Instantiate(bossEncounter ? "prefabs/NetworkedBoss" : "prefabs/NetworkedEnemy",
       point.position, point.rotation, 0);
-    var characterInfo = enemy.GetComponent<Character>();
-    return characterInfo;
+    return enemy.GetComponent<Character>();
   }
 
   public void SetPlayer(Player player) {

@@ -13,7 +13,7 @@ public class Enemy : MonoBehaviour, Character {
     [SerializeField] private Combat combat;
 
     // Movement
-    private UnityEngine.Vector3 moveTarget;
+    private Vector3 moveTarget;
 
     public bool isDead = false;
     public bool hasMoved = false;

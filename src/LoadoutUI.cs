@@ -73,7 +73,7 @@ public class LoadoutUI : MonoBehaviour
 
                     condensedLoadout[i].icon.sprite = currentAbility.icon;
                     condensedLoadout[i].manaCost.text = currentAbility.cost.ToString();
-                    condensedLoadout[i].abilityName.text = currentAbility.title.ToString();
+                    condensedLoadout[i].abilityName.text = currentAbility.title;
 
                     // Copied so each listener keeps its own slot index rather than the loop
                     // variable.
@@ -192,7 +192,7 @@ public class LoadoutUI : MonoBehaviour
         condensedLoadout[index].icon.sprite = chosenAbility.icon;
         condensedLoadout[index].manaCost.text = chosenAbility.cost.ToString();
         condensedLoadout[index].ability = chosenAbility;
-        condensedLoadout[index].abilityName.text = chosenAbility.title.ToString();
+        condensedLoadout[index].abilityName.text = chosenAbility.title;
 
         chosenAbility = null;
 
@@ -316,7 +316,7 @@ public class LoadoutUI : MonoBehaviour
             {
                 condensedLoadout[i].icon.sprite = currAbility.icon;
                 condensedLoadout[i].manaCost.text = currAbility.cost.ToString();
-                condensedLoadout[i].abilityName.text = currAbility.title.ToString();
+                condensedLoadout[i].abilityName.text = currAbility.title;
                 condensedLoadout[i].ability = currAbility;
             }
         }

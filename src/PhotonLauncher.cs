@@ -99,7 +99,7 @@ public class PhotonLauncher : PunBehaviour {
         // does not reconnect or rejoin the lobby.
         if (!PhotonNetwork.connected) {
 
-            Debug.LogError(string.Format("Connecting to game."));
+            Debug.LogError("Connecting to game.");
             /// We have to first connect to Photon, with our gameVersion. This will call ` OnConnectedToMaster()` as soon as 
             /// Connection is established. Check the authentication values in the Dashboard, if connection fails.
             PhotonNetwork.ConnectUsingSettings(_gameVersion);

@@ -31,7 +31,7 @@ public class RoomManager : MonoBehaviour
             for(int i = 0; i < roomLayouts.Length; i++)
             {
                 // The int overload of Random.Range excludes the maximum, hence the +1.
-                int encounterSize = UnityEngine.Random.Range(roomLayouts[i].minEnemies, roomLayouts[i].maxEnemies + 1);
+                int encounterSize = Random.Range(roomLayouts[i].minEnemies, roomLayouts[i].maxEnemies + 1);
 
                 // Both sides get the same size and role per room so the race is even; enemy
                 // positions are still picked separately.

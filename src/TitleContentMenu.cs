@@ -226,7 +226,7 @@ public class TitleContentMenu : MonoBehaviour
             float offset = GetCharacterOffset();
             // Delta is scaled to screen widths. For example, a 540 px drag on a 1080 px screen
             // moves the character 0.5 units.
-            float xPos = offset + delta.x / Screen.width * 1.0f;
+            float xPos = offset + delta.x / Screen.width;
             character.transform.position = new Vector3(xPos, character.transform.position.y, character.transform.position.z);
 		}
 		else

@@ -65,10 +65,8 @@ public class TitleScreenUI : MonoBehaviour
     {
         TransitionUI.instance.SetState(TransitionUI.State.NONE);
 
-        Text feedback;
-
         // The popupError prefab needs a Text component on its root, or this dereference fails.
-        feedback = Instantiate(popupError,Popup.contentAnchor).GetComponent<Text>();
+        Text feedback = Instantiate(popupError,Popup.contentAnchor).GetComponent<Text>();
         feedback.text = message;
         Popup.Show("OK", persistent: false);
     }

@@ -39,7 +39,7 @@ namespace Monetisation
 
             // Ticks go through float because Random.Range takes floats; the result is cast back to
             // ticks.
-            float unlockTime = UnityEngine.Random.Range((float)min, (float)max);
+            float unlockTime = UnityEngine.Random.Range(min, max);
 
 
             this.unlockTime = DateTime.Now + new TimeSpan((long)unlockTime);
