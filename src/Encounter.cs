@@ -62,7 +62,7 @@ public class Encounter : MonoBehaviour {
         deaths++;
     }
 
-    // Whole group dead: a boss win raises event 0 to all clients with the player id, or ends
+    // Whole group dead: a boss win raises PLAYER_FINISH to all clients with the player id, or ends
     // directly offline.
     if (deaths == enemies.Count) {
       Debug.Log("Encounter Complete.");
@@ -73,7 +73,7 @@ public class Encounter : MonoBehaviour {
         if (GameSceneManager.instance.isAIGame) {
           EndGame();
         } else {
-          PhotonNetwork.RaiseEvent(0, player.playerId, false, eventOptions);
+          PhotonNetwork.RaiseEvent((byte)GameEvent.PLAYER_FINISH, player.playerId, false, eventOptions);
         }
       } else {
         // With a positive wait, the advance is deferred to FixedUpdate.

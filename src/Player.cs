@@ -195,7 +195,7 @@ public class Player : MonoBehaviour, Character
     {
         messenger.SetDeath(true);
         
-        // With a respawn time of zero or less, death is sent to all clients as event 2 carrying
+        // With a respawn time of zero or less, death is sent to all clients as PLAYER_DIE carrying
         // the player id instead of starting a respawn timer.
         if (GameManager.instance.balancing.playerStats.respawnTime > 0)
         {
@@ -207,7 +207,7 @@ public class Player : MonoBehaviour, Character
             RaiseEventOptions raiseEventOptions = RaiseEventOptions.Default;
             raiseEventOptions.Receivers = ReceiverGroup.All;
 
-            PhotonNetwork.RaiseEvent(2, playerId, true, raiseEventOptions);
+            PhotonNetwork.RaiseEvent((byte)GameEvent.PLAYER_DIE, playerId, true, raiseEventOptions);
         }
     }
     
