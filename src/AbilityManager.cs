@@ -30,9 +30,7 @@ public class AbilityManager : MonoBehaviour
         deck = new List<Ability>();
         discard = new List<Ability>();
 
-        var abilities = SaveData.Instance.currentLoadout;
-
-        foreach (var abilityName in abilities)
+        foreach (var abilityName in SaveData.Instance.currentLoadout)
         {
             // Each loadout name is matched against internalname across every Ability under
             // Resources/abilities. Names with no match are skipped without any warning.

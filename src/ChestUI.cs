@@ -30,10 +30,10 @@ public class ChestUI : MonoBehaviour {
         if (chest != null) {
           // Each unlocking record is consumed once, so two chests of one type only match two
           // separate records.
-          var uci = unlocking.Find(x => x.chestType == chestData);
-          if (uci != null) {
-            unlocking.Remove(uci);
-            chest.unlockTime = uci.UnlockTime;
+          var unlockInfo = unlocking.Find(x => x.chestType == chestData);
+          if (unlockInfo != null) {
+            unlocking.Remove(unlockInfo);
+            chest.unlockTime = unlockInfo.UnlockTime;
             chest.unlocking = true;
           }
 

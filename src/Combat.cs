@@ -163,9 +163,9 @@ public class Combat : MonoBehaviour {
       if (cooldown < currentSpeed) {
         cooldown += Time.deltaTime;
       } else {
-        var cTarget = GetCurrentTarget();
-        if (cTarget != null) {
-          cTarget.ChangeHealth(-currentDamage, false, string.Empty);
+        var target = GetCurrentTarget();
+        if (target != null) {
+          target.ChangeHealth(-currentDamage, false, string.Empty);
           if (OnAttack != null) {
             OnAttack();
           }

@@ -57,12 +57,12 @@ public class HealthUI : MonoBehaviour
                 //calcs pos
                 foreach (Camera cam in Camera.allCameras)
                 {
-                    Vector3 isBehind = cam.WorldToViewportPoint(anchor.transform.position);
+                    Vector3 viewPoint = cam.WorldToViewportPoint(anchor.transform.position);
                     Vector3 position = cam.WorldToScreenPoint(anchor.transform.position);
 
                     // The first camera whose viewport holds the anchor in front of it positions the
                     // bar; a point behind a camera has a negative depth.
-                    if (isBehind.z > 0 && isBehind.x > 0 && isBehind.x < 1 && isBehind.y > 0 && isBehind.y < 1)
+                    if (viewPoint.z > 0 && viewPoint.x > 0 && viewPoint.x < 1 && viewPoint.y > 0 && viewPoint.y < 1)
                     {
                         visible = true;
                         // Local position is centred on the screen, so half the size is subtracted.
