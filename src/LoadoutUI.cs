@@ -189,6 +189,16 @@ public class LoadoutUI : MonoBehaviour
         SaveData.Instance.currentLoadout[index] = chosenAbility.internalname;
         SaveData.Instance.SaveToJSON();
 
+        mainLoadout[index].Setup(chosenAbility);
+        // RefreshUI then sees this slot unchanged, so the upgrade listener moves to the new ability
+        // here.
+        Ability swappedAbility = chosenAbility;
+        mainLoadout[index].upgradeButton.onClick.RemoveAllListeners();
+        mainLoadout[index].upgradeButton.onClick.AddListener(() =>
+        {
+            Upgrade(swappedAbility);
+        });
+
         condensedLoadout[index].icon.sprite = chosenAbility.icon;
         condensedLoadout[index].manaCost.text = chosenAbility.cost.ToString();
         condensedLoadout[index].ability = chosenAbility;
