@@ -68,7 +68,7 @@ public class EffectVis : MonoBehaviour {
 
     duration -= Time.fixedDeltaTime;
     if (duration <= 0) {
-      Destroy(this.gameObject);
+      Destroy(gameObject);
     }
   }
 }

@@ -14,7 +14,7 @@ public class GameManager : MonoBehaviour
     [HideInInspector]
     public PlayerPrefsManager playerPrefs;
 
-    public Monetisation.Inventory startingInventory;
+    public Inventory startingInventory;
     public SaveData startingSaveData;
 
     [HideInInspector]

@@ -152,7 +152,7 @@ public class Health : MonoBehaviour
     {
         if (!character.IsMine()) { return; }
         // With no OnDeath listener, zero health still leaves isDead false.
-        if (this.currentHealth <= 0 && OnDeath != null)
+        if (currentHealth <= 0 && OnDeath != null)
         {
             isDead = true;
             OnDeath();

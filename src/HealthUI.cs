@@ -44,7 +44,7 @@ public class HealthUI : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (this.health != null)
+        if (health != null)
         {
             var visible = false;
 

@@ -85,9 +85,9 @@ public class PhotonLauncher : PunBehaviour {
 		// destroyed.
 		if (persistentInstance == null) {
 			DontDestroyOnLoad (this);
-			persistentInstance = this.gameObject;
+			persistentInstance = gameObject;
 		} else {
-			Destroy (this.gameObject);
+			Destroy (gameObject);
 			return;
 		}
 	}
