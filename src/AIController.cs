@@ -21,16 +21,16 @@ public class AIController : MonoBehaviour
 
         // Every asset under the Resources "abilities" folder is a candidate; each pick is removed
         // so the deck holds up to six distinct abilities.
-        var parseDeck = new List<Ability>(Resources.LoadAll<Ability>("abilities"));
-        // Fewer than six assets leaves parseDeck empty, and Random.Range(0, 0) returns 0, so
+        var candidates = new List<Ability>(Resources.LoadAll<Ability>("abilities"));
+        // Fewer than six assets leaves candidates empty, and Random.Range(0, 0) returns 0, so
         // indexing it throws.
         for (int i = 0; i < 6; ++i)
         {
-            var ability = parseDeck[Random.Range(0, parseDeck.Count)];
+            var ability = candidates[Random.Range(0, candidates.Count)];
             if (ability != null)
             {
                 deck.Add(ability);
-                parseDeck.Remove(ability);
+                candidates.Remove(ability);
             }
         }
 		

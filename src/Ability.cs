@@ -150,10 +150,10 @@ public class Ability : ScriptableObject
         var allTargets = new List<Character>();
         foreach (AbilityTarget target in targets)
         {
-            var targets = GetTargets(target, player);
-            if (targets.Count > 0)
+            var targetsOfKind = GetTargets(target, player);
+            if (targetsOfKind.Count > 0)
             {
-                allTargets.AddRange(targets);
+                allTargets.AddRange(targetsOfKind);
             }
         }
         return allTargets;

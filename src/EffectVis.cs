@@ -18,7 +18,7 @@ public class EffectVis : MonoBehaviour {
   /// <summary>
   /// Placed in the first camera whose viewport strictly contains the target, else at the UI origin.
   /// </summary>
-  public static void Spawn(Transform target, Vector2 offset, string iconPrefab, float duration) {
+  public static void Spawn(Transform target, Vector2 offset, string iconName, float duration) {
     var position = Vector3.zero;
     foreach (var camera in Camera.allCameras) {
       var viewPoint = camera.WorldToViewportPoint(target.transform.position);
@@ -33,11 +33,11 @@ public class EffectVis : MonoBehaviour {
 
     var effect = Instantiate(Resources.Load<GameObject>("EffectUI"), position, Quaternion.identity,
       GameUI.Instance.transform).GetComponent<EffectVis>();
-    effect.Setup(target, offset, iconPrefab, duration);
+    effect.Setup(target, offset, iconName, duration);
   }
 
-  public void Setup(Transform target, Vector2 offset, string iconPrefab, float duration) {
-    icon.sprite = Resources.Load<Sprite>("sprites/" + iconPrefab);
+  public void Setup(Transform target, Vector2 offset, string iconName, float duration) {
+    icon.sprite = Resources.Load<Sprite>("sprites/" + iconName);
     this.duration = duration;
     this.target = target;
     this.offset = offset;

@@ -273,15 +273,15 @@ public class LoadoutUI : MonoBehaviour
         bool lockedSectionShown = false;
         // Orders non-disabled first, then by cost, then title; moving each to the end rebuilds the
         // sibling order.
-        foreach (AbilityPane ability in libraryPanes.OrderByDescending(x => x.state != AbilityPane.PaneState.DISABLED).ThenBy(x => x.ability.cost).ThenBy(x => x.ability.title))
+        foreach (AbilityPane pane in libraryPanes.OrderByDescending(x => x.state != AbilityPane.PaneState.DISABLED).ThenBy(x => x.ability.cost).ThenBy(x => x.ability.title))
         {
             // The locked header goes just before the first level 0 ability.
-            if (!lockedSectionShown && ability.ability.Level == 0)
+            if (!lockedSectionShown && pane.ability.Level == 0)
             {
                 lockedSectionShown = true;
                 lockedSection.SetAsLastSibling();
             }
-            ability.transform.SetAsLastSibling();
+            pane.transform.SetAsLastSibling();
             // Breaks are reused in order, so the last pane has none after it.
             if (i < lineBreaks.Count)
             {
@@ -331,9 +331,9 @@ public class LoadoutUI : MonoBehaviour
             }
         }
 
-        foreach (AbilityPane ability in mainLoadout.Where(x => x.ability != null))
+        foreach (AbilityPane pane in mainLoadout.Where(x => x.ability != null))
         {
-            ability.UpdateAbility();
+            pane.UpdateAbility();
         }
 
         SetLibraryState();
@@ -375,10 +375,10 @@ public class LoadoutUI : MonoBehaviour
                     }
                     else if (currentPos < verticalScrollPosLibrary)
                     {
-                        float remainingSpeed = (verticalScrollPosLibrary - currentPos) / this.totalScrollHeight;
+                        float remainingDistance = (verticalScrollPosLibrary - currentPos) / this.totalScrollHeight;
                         // The extra 0.01 pushes past the snap point so the mode switch can
                         // trigger.
-                        scrollRect.verticalNormalizedPosition -= Mathf.Min(speed, remainingSpeed + 0.01f);
+                        scrollRect.verticalNormalizedPosition -= Mathf.Min(speed, remainingDistance + 0.01f);
                     }
                     else
                     {
@@ -400,8 +400,8 @@ public class LoadoutUI : MonoBehaviour
                 }
                 else if (currentPos < verticalScrollPosLibrary)
                 {
-                    float remainingSpeed = (verticalScrollPosLibrary - currentPos) / this.totalScrollHeight;
-                    scrollRect.verticalNormalizedPosition -= Mathf.Min(speed, remainingSpeed);
+                    float remainingDistance = (verticalScrollPosLibrary - currentPos) / this.totalScrollHeight;
+                    scrollRect.verticalNormalizedPosition -= Mathf.Min(speed, remainingDistance);
                 }
             }
         }
